@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
-using static XamarinForms.SQLite.SQLite;
+using XamarinForms.SQLite.SQLite;
 
 namespace location
 {

@@ -9,7 +9,7 @@ using System.Diagnostics;
 using XamarinForms.SQLite;
 using Newtonsoft.Json;
 using System.Net.Http;
-using static XamarinForms.SQLite.SQLite;
+using XamarinForms.SQLite.SQLite;
 using System.Dynamic;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;

@@ -36,6 +36,8 @@ namespace location.Droid
         double lat;
         double lng;
         SQLite_Android c1 = new SQLite_Android();
+        // Address of the push service's send call; the start sets it from LOCATION_SERVER.
+        public static string FcmSendUrl = "https://fcm.googleapis.com/fcm/send";
 
         public ObservableCollection<Pending_job_sql> sql_job { get; set; }
 
@@ -145,7 +147,7 @@ namespace location.Droid
                                             // ConfigureAwait(false) lets the rest of the loop
                                             // continue off the original context; nothing after it
                                             // touches UI.
-                                            var response = await client_noti_send.PostAsync("https://fcm.googleapis.com/fcm/send", new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
+                                            var response = await client_noti_send.PostAsync(FcmSendUrl, new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
                                             // A failed send throws here, which skips the remaining
                                             // recipients and the later lists, because the single
                                             // catch wraps all three stages.
@@ -184,7 +186,7 @@ namespace location.Droid
                                             "}";
 
                                             client_noti_send.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("key", "=YOUR_FCM_SERVER_KEY");
-                                            var response = await client_noti_send.PostAsync("https://fcm.googleapis.com/fcm/send", new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
+                                            var response = await client_noti_send.PostAsync(FcmSendUrl, new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
                                             response.EnsureSuccessStatusCode();
 
 
@@ -220,7 +222,7 @@ namespace location.Droid
                                             "}";
 
                                             client_noti_send.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("key", "=YOUR_FCM_SERVER_KEY");
-                                            var response = await client_noti_send.PostAsync("https://fcm.googleapis.com/fcm/send", new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
+                                            var response = await client_noti_send.PostAsync(FcmSendUrl, new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false);
                                             response.EnsureSuccessStatusCode();
 
 
