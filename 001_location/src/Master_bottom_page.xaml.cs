@@ -151,6 +151,7 @@ namespace location
                         job_detail_cls[] dt = JsonConvert.DeserializeObject<job_detail_cls[]>(response);
 
                         List < XamarinForms.SQLite.Pending_job_sql > result = _sqLiteConnection.Table<XamarinForms.SQLite.Pending_job_sql>().ToList();
+                        sql_job.Clear();
 
                         foreach (var item in dt)
                         {
@@ -182,9 +183,9 @@ namespace location
                             item.created_by_name = "Created by : " +item.created_by_name;
                             st_list.Add(item);
                         }
-                        // sql_job lives as long as the page and is never cleared, so rows queued
-                        // on an earlier refresh are passed again. InsertAll runs as one
-                        // transaction, so a failing row rolls back the whole batch.
+                        // sql_job is emptied at the start of each refresh, so only the jobs new on
+                        // this one are stored. InsertAll runs as one transaction, so a failing row
+                        // rolls back the whole batch.
                         _sqLiteConnection.InsertAll(sql_job, true);
                         ListView1.ItemsSource = st_list;
                     }
@@ -619,6 +620,11 @@ namespace location
                 await DisplayAlert("Notification", "something went wrong", "OK");
 
             }
+        }
+
+        private void current_punch_clicked(object sender, System.EventArgs e)
+        {
+            this.Navigation.PushAsync(new current_punch());
         }
 
         private void pending_job(object sender, System.EventArgs e)

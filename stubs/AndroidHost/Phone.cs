@@ -391,7 +391,7 @@ namespace AndroidHost
             foreach (var pin in map.Pins)
                 text.AppendLine("  pin: " + pin.Label + " @ " + pin.Position + " (" + (pin.Address ?? "").Trim() + ")");
             if (XfPlatform.GetRenderer(map)?.View is Android.Gms.Maps.MapView view)
-                foreach (var line in view.Map.Polylines)
+                foreach (var line in view.Map.Polylines.Where(l => l.Points.Count > 0))
                     text.AppendLine("  route: " + string.Join(" -> ", line.Points.Select(p => p.Latitude.ToString(CultureInfo.InvariantCulture) + "," + p.Longitude.ToString(CultureInfo.InvariantCulture))));
         }
 

@@ -48,6 +48,7 @@ namespace location.ADMIN
                         Id = s.cur_date
                     };
                     customMap.Pins.Add( pin1 );
+                    customMap.RouteCoordinates.Add( pin1.Position );
                     is_first = false;
                 }
                 else if ( ( s.latitude_longitude != temp_lat + "," + temp_lng ) )
@@ -64,6 +65,7 @@ namespace location.ADMIN
                         Id = s.cur_date
                     };
                     customMap.Pins.Add( pin1 );
+                    customMap.RouteCoordinates.Add( pin1.Position );
                 }
             }
             // The map centres on the last pin added, which is the last distinct position of the
