@@ -92,12 +92,10 @@ namespace Android.Content.Res
             return Ids().TryGetValue((defType, name), out var id) ? id : 0;
         }
 
+        // No job reads string values; the stand-in keeps only the ids.
         public string GetString(int id, params Java.Lang.Object[] formatArgs)
         {
-            var name = Ids().FirstOrDefault(p => p.Key.Item1 == "string" && p.Value == id).Key.Item2;
-            if (name == null)
-                throw new ArgumentException("No string resource " + id);
-            return string.Format(name, formatArgs.Select(a => (object)a.ToString()).ToArray());
+            throw new NotSupportedException("String resources are not loaded on the stand-in device");
         }
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id)
@@ -433,8 +431,6 @@ namespace AndroidStandIn
         static readonly List<Service> running = new List<Service>();
         static int startId;
 
-        public static List<Activity> Activities { get; } = new List<Activity>();
-
         public static int RunningServices { get { lock (running) return running.Count; } }
 
         public static void Launch(Type activityType)
@@ -447,7 +443,6 @@ namespace AndroidStandIn
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             if (Application.Context == null)
                 Application.Context = activity;
-            Activities.Add(activity);
             activity.Launch();
         }
 
@@ -480,7 +475,6 @@ namespace AndroidStandIn
         public static void Reset()
         {
             lock (running) running.Clear();
-            Activities.Clear();
             Application.Context = null;
         }
     }

@@ -13,15 +13,8 @@ namespace location.Tests
             return phone;
         }
 
-        static void Punch_in(Harness h, Phone phone)
-        {
-            phone.Do("photo " + h.Photo);
-            phone.Do("tap camicon.png");
-            Assert.Contains("Login Successfull", phone.Do("tap Login"));
-        }
-
         [Fact]
-        public void Admin_sign_up_needs_the_last_four_digits_as_pin_and_signs_out()
+        public void Admin_sign_up_needs_the_last_four_digits_as_pin_and_sign_in_opens_the_admin_home()
         {
             using (var h = new Harness())
             {
@@ -32,6 +25,9 @@ namespace location.Tests
                 Assert.Contains("Assign The Task For Today", home);
                 Assert.Contains("bottom: md-home | md-location-on | md-directions-walk | md-today | md-person | md-lock-open", home);
                 Assert.Contains("== Login ==", phone.Do("tap md-lock-open"));
+                phone.Do("type phone_no 9000001234");
+                phone.Do("type Pwd pw9000001234");
+                Assert.Contains("Assign The Task For Today", phone.Do("tap Sign In"));
             }
         }
 
@@ -85,7 +81,7 @@ namespace location.Tests
             {
                 var ravi = h.Staff("Ravi", "9876543210");
                 ravi.Do("gps 12.5,77.5");
-                Punch_in(h, ravi);
+                h.PunchIn(ravi);
                 var admin = Admin(h);
                 admin.Do("tap md-directions-walk");
                 admin.Do("pick user_picker Ravi");
@@ -106,16 +102,9 @@ namespace location.Tests
             using (var h = new Harness())
             {
                 var ravi = h.Staff("Ravi", "9876543210");
-                ravi.Do("tap md-today");
-                foreach (var place in new[] { "Depot", "Yard" })
-                {
-                    ravi.Do("tap Add Your Task");
-                    ravi.Do("type ent_location " + place);
-                    ravi.Do("type ent_detail Work");
-                    ravi.Do("type ent_given Boss");
-                    ravi.Do("tap Save");
-                    ravi.Do("back");
-                }
+                h.AddTask(ravi, "Depot", "Work", "Boss");
+                h.AddTask(ravi, "Yard", "Work", "Boss");
+                ravi.Do("back");
                 ravi.Do("tap ListView1 2");
                 ravi.Do("tap Update");
                 h.Staff("Asha", "9123456789");
@@ -159,7 +148,7 @@ namespace location.Tests
         {
             using (var h = new Harness())
             {
-                Punch_in(h, h.Staff("Ravi", "9876543210"));
+                h.PunchIn(h.Staff("Ravi", "9876543210"));
                 var admin = Admin(h);
                 admin.Do("tap md-person");
                 admin.Do("pick user_picker Ravi");

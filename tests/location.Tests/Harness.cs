@@ -68,6 +68,28 @@ namespace location.Tests
             return phone;
         }
 
+        // Adds a task from the toolbar item of the pending jobs page, staying on the form.
+        public void AddTask(Phone phone, string place, string detail, string given = "Ravi")
+        {
+            if (!phone.Screen().Contains("== Add Task =="))
+            {
+                phone.Do("tap md-today");
+                phone.Do("tap Add Your Task");
+            }
+            phone.Do("type ent_location " + place);
+            phone.Do("type ent_detail " + detail);
+            phone.Do("type ent_given " + given);
+            Assert.Contains("updated successfully", phone.Do("tap Save"));
+        }
+
+        // Takes a selfie and punches in.
+        public void PunchIn(Phone phone)
+        {
+            phone.Do("photo " + Photo);
+            phone.Do("tap camicon.png");
+            Assert.Contains("Login Successfull", phone.Do("tap Login"));
+        }
+
         public void Dispose()
         {
             server.StopAsync().Wait();

@@ -78,8 +78,8 @@ namespace location.Tests
             using (var h = new Harness())
             {
                 var phone = h.Staff("Ravi", "9876543210");
-                Add_task(phone, "Depot", "Deliver parts");
-                Add_task(phone, "Yard", "Count stock");
+                h.AddTask(phone, "Depot", "Deliver parts");
+                h.AddTask(phone, "Yard", "Count stock");
                 phone.Do("back");
                 phone.Do("back");
                 phone.Do("tap md-person");
@@ -96,19 +96,6 @@ namespace location.Tests
             }
         }
 
-        static void Add_task(AndroidHost.Phone phone, string place, string detail)
-        {
-            if (!phone.Screen().Contains("== Add Task =="))
-            {
-                phone.Do("tap md-today");
-                phone.Do("tap Add Your Task");
-            }
-            phone.Do("type ent_location " + place);
-            phone.Do("type ent_detail " + detail);
-            phone.Do("type ent_given Ravi");
-            Assert.Contains("updated successfully", phone.Do("tap Save"));
-        }
-
         [Fact]
         public void Own_task_needs_a_location_and_ticked_jobs_update_as_done()
         {
@@ -118,8 +105,8 @@ namespace location.Tests
                 phone.Do("tap md-today");
                 Assert.Contains("== Add Task ==", phone.Do("tap Add Your Task"));
                 Assert.Contains("please enter job location", phone.Do("tap Save"));
-                Add_task(phone, "Depot", "Deliver parts");
-                Add_task(phone, "Yard", "Count stock");
+                h.AddTask(phone, "Depot", "Deliver parts");
+                h.AddTask(phone, "Yard", "Count stock");
                 var list = phone.Do("back");
                 Assert.Contains("== Update Pending Jobs ==", list);
                 Assert.Contains("please select some items", phone.Do("tap Update"));
@@ -141,9 +128,7 @@ namespace location.Tests
             using (var h = new Harness())
             {
                 var phone = h.Staff("Ravi", "9876543210");
-                phone.Do("photo " + h.Photo);
-                phone.Do("tap camicon.png");
-                phone.Do("tap Login");
+                h.PunchIn(phone);
                 var profile = phone.Do("tap md-person");
                 Assert.Contains("label: Ravi", profile);
                 Assert.Contains("label: Phone : 9876543210", profile);
