@@ -343,6 +343,8 @@ namespace AndroidHost
                     text.AppendLine("bottom: " + string.Join(" | ", bottom));
                 foreach (var item in page.ToolbarItems)
                     text.AppendLine("toolbar: " + item.Text);
+                foreach (var popup in Rg.Plugins.Popup.Services.PopupNavigation.PopupStack)
+                    text.AppendLine("popup: " + popup.GetType().Name);
             }
             lock (Forms.Alerts)
             {
