@@ -76,20 +76,23 @@ namespace Android.Content.Res
 {
     public class Resources
     {
-        // The ids of the app's Resource class (Resources/Resource.designer.cs) by kind and name.
-        static Dictionary<(string, string), int> Ids()
+        // The ids of the app's Resource class (Resources/Resource.designer.cs) by kind and name,
+        // read once.
+        static readonly Lazy<Dictionary<(string, string), int>> ids = new Lazy<Dictionary<(string, string), int>>(Read);
+
+        static Dictionary<(string, string), int> Read()
         {
-            var ids = new Dictionary<(string, string), int>();
+            var found = new Dictionary<(string, string), int>();
             foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } })
                          .Where(t => t.DeclaringType != null && t.DeclaringType.Name == "Resource"))
                 foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
-                    ids[(type.Name.ToLowerInvariant(), field.Name)] = (int)field.GetValue(null);
-            return ids;
+                    found[(type.Name.ToLowerInvariant(), field.Name)] = (int)field.GetValue(null);
+            return found;
         }
 
         public int GetIdentifier(string name, string defType, string defPackage)
         {
-            return Ids().TryGetValue((defType, name), out var id) ? id : 0;
+            return ids.Value.TryGetValue((defType, name), out var id) ? id : 0;
         }
 
         // No job reads string values; the stand-in keeps only the ids.
@@ -100,7 +103,7 @@ namespace Android.Content.Res
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id)
         {
-            var name = Ids().FirstOrDefault(p => p.Key.Item1 == "drawable" && p.Value == id).Key.Item2;
+            var name = ids.Value.FirstOrDefault(p => p.Key.Item1 == "drawable" && p.Value == id).Key.Item2;
             if (name == null)
                 throw new ArgumentException("No drawable resource " + id);
             return new Android.Graphics.Drawables.Drawable { Name = name };

@@ -324,7 +324,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             Application.Current = application;
-            Platform.Refresh();
         }
 
         protected override void OnStart()

@@ -274,7 +274,7 @@ namespace AndroidHost
 
         static bool Named(Page page, Element element, string name)
         {
-            return NameOf(page, element) == name;
+            return ReferenceEquals(page.FindByName(name), element);
         }
 
         static string NameOf(Page page, Element element)
