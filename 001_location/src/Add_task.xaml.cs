@@ -38,21 +38,20 @@ namespace location
             await Navigation.PushPopupAsync(loadingPage);
             try
             {
-                // A single space counts as empty, but longer runs of whitespace pass this check
-                // and are sent as blank text after Trim.
-                if (ent_location.Text == " " || ent_location.Text == null || ent_location.Text.Length == 0)
+                // Text that is empty or only whitespace counts as empty.
+                if (string.IsNullOrWhiteSpace(ent_location.Text))
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please enter job location", "OK");
                     return;
                 }
-                if (ent_detail.Text == " " || ent_detail.Text == null || ent_detail.Text.Length == 0)
+                if (string.IsNullOrWhiteSpace(ent_detail.Text))
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please enter job description", "OK");
                     return;
                 }
-                if (ent_given.Text == " " || ent_given.Text == null || ent_given.Text.Length == 0)
+                if (string.IsNullOrWhiteSpace(ent_given.Text))
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please enter name how gave you task", "OK");
@@ -100,9 +99,6 @@ namespace location
                         await Navigation.RemovePopupPageAsync(loadingPage);
                         await DisplayAlert("Notification", "something went wrong", "OK");
                     }
-                    // Runs after both branches have already removed this popup, so the page is
-                    // removed a second time here.
-                    await Navigation.RemovePopupPageAsync(loadingPage);
                 }
                 else
                 {

@@ -132,7 +132,7 @@ namespace location
                 actBool1 = CrossMedia.Current.IsPickPhotoSupported;
                 if (actBool1 == true)
                 {
-                    Task.Delay(100);
+                    await Task.Delay(100);
                         file = await CrossMedia.Current.PickPhotoAsync(new Plugin.Media.Abstractions.PickMediaOptions()
                     {
                         PhotoSize = Plugin.Media.Abstractions.PhotoSize.Medium,
@@ -153,18 +153,16 @@ namespace location
                         fileData_M = data.ReadBytes((int)i.Length);
                     }
 
-                    Avatar_img.Source = ImageSource.FromStream(() =>
-                    {
-                        var stream = file.GetStream();
-                        file.Dispose();
-                        return stream;
-                    });
+                    var photo = fileData_M;
+                    file.Dispose();
+                    Avatar_img.Source = ImageSource.FromStream(() => new MemoryStream(photo));
                 }
 
             }
             catch (Exception ex)
             {
                 ex.ToString();
+                await DisplayAlert("Notification", "something went wrong", "OK");
             }
 
         }
@@ -189,22 +187,26 @@ namespace location
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "Please Enter Proper Details", "OK");
+                    return;
                 }
                 else if (picker_type.SelectedIndex == -1)
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please select type of user", "OK");
+                    return;
                 }
                 else if (fileData_M == null)
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please select profile image", "OK");
+                    return;
                 }
 
                 if (email_id.Text == null || email_id.Text == "")
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please Enter proper Email", "OK");
+                    return;
                 }
                 else
                 {
@@ -213,12 +215,14 @@ namespace location
                     {
                         await Navigation.RemovePopupPageAsync(loadingPage);
                         await DisplayAlert("Notification", "please Enter proper Email", "OK");
+                        return;
                     }
                 }
                 if (phone1.Text == null || phone1.Text == "")
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please Enter proper phone no.", "OK");
+                    return;
                 }
                 else
                 {
@@ -229,12 +233,14 @@ namespace location
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage);
                             await DisplayAlert("Notification", "please Enter proper phone no.", "OK");
+                            return;
                         }
                     }
                     else
                     {
                         await Navigation.RemovePopupPageAsync(loadingPage);
                         await DisplayAlert("Notification", "please Enter proper phone no.", "OK");
+                        return;
                     }
                     
                 }
@@ -549,11 +555,13 @@ namespace location
                             var tk_data = _sqLiteConnection.Table<Firebase_token_sqllite>();
                             if (tk_data.Any())
                             {
-                                string login_url = App.BaseApi + "login?phone_no=" + Uri.EscapeDataString(phone_no.Text.Trim()) + "&Pwd=" + Uri.EscapeDataString(Pwd.Text.Trim()) + "&Token=" + tk_data.FirstOrDefault().token;
+                                string login_url = App.BaseApi + "login";
                                 Uri uri1 = new Uri(login_url);
                                 using (var client = new HttpClient())
                                 {
-                                    string result = await client.GetStringAsync(uri1);
+                                    // The password goes in the form body, so no URL carries it.
+                                    var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "phone_no", phone_no.Text.Trim() }, { "Pwd", Pwd.Text.Trim() }, { "Token", tk_data.FirstOrDefault().token } });
+                                    string result = await (await client.PostAsync(uri1, form)).Content.ReadAsStringAsync();
                                     if (result == "\"error\"")
                                     {
                                         await Navigation.RemovePopupPageAsync(loadingPage);
@@ -708,7 +716,7 @@ namespace location
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
                 var position =
-                    await locator.GetPositionAsync(TimeSpan.FromTicks(100000));
+                    await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
 
                 double lattd = position.Latitude;
                 double longtd = position.Longitude;

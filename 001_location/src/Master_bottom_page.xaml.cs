@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Dynamic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -128,7 +129,7 @@ namespace location
             try
             {
                 // Clearing before fetching means a failed request leaves the list empty rather
-                // than stale. The catch below shows nothing.
+                // than stale, and the catch below tells the user.
                 st_list.Clear();
                 ListView1.ItemsSource = null;
                 var network = Plugin.Connectivity.CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection";
@@ -201,6 +202,7 @@ namespace location
             }
             catch (Exception s)
             {
+                await DisplayAlert("Notification", "something went wrong", "OK");
             }
         }
 
@@ -211,11 +213,11 @@ namespace location
                 var locator = Plugin.Geolocator.CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
 
-                // TimeSpan ticks are 100 ns, so 100000 ticks is a 10 ms timeout.
-                var position = await locator.GetPositionAsync(TimeSpan.FromTicks(100000));
-                // Returns "lat,lng" text, or "error" on any failure. Callers compare against
-                // "error" and then split on the comma, so both forms must stay as they are.
-                return position.Latitude + "," + position.Longitude;
+                var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                // Returns "lat,lng" text with dot decimals, or "error" on any failure. Callers
+                // compare against "error" and then split on the comma, so both forms must stay as
+                // they are.
+                return Convert.ToString(position.Latitude, CultureInfo.InvariantCulture) + "," + Convert.ToString(position.Longitude, CultureInfo.InvariantCulture);
             }
             catch (Exception exes)
             {
@@ -234,7 +236,7 @@ namespace location
             {
                 if (Plugin.Media.CrossMedia.Current.IsCameraAvailable && Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)
                 {
-                    Task.Delay(100);
+                    await Task.Delay(100);
                     var file = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
                     {
                         Directory = "Location App",
@@ -258,18 +260,16 @@ namespace location
                         fileData_M = br.ReadBytes((int)(stream.Length));
                     }
 
-                    profile_pic.Source = ImageSource.FromStream(() =>
-                    {
-                        var stream2 = file.GetStream();
-                        file.Dispose();
-                        return stream2;
-                    });
+                    var photo = fileData_M;
+                    file.Dispose();
+                    profile_pic.Source = ImageSource.FromStream(() => new MemoryStream(photo));
 
                 }
             }
             catch (Exception ss)
             {
                 ss.ToString();
+                await DisplayAlert("Notification", "something went wrong", "OK");
             }
         }
 
@@ -324,11 +324,10 @@ namespace location
                             return;
                         }
 
-                        // The invariant culture is not passed, so parsing follows the device
-                        // culture for the decimal separator, the same culture used when location()
-                        // built the string.
-                        double latt = Convert.ToDouble(result1.ToString().Split(',')[0]);
-                        double lon = Convert.ToDouble(result1.ToString().Split(',')[1]);
+                        // location() built the string with the invariant culture, so it is parsed
+                        // with it too, whatever the device culture.
+                        double latt = Convert.ToDouble(result1.ToString().Split(',')[0], CultureInfo.InvariantCulture);
+                        double lon = Convert.ToDouble(result1.ToString().Split(',')[1], CultureInfo.InvariantCulture);
 
                         var locator = new Xamarin.Forms.Maps.Geocoder();
                         var address = "";
@@ -502,8 +501,8 @@ namespace location
                             return;
                         }
 
-                        double latt = Convert.ToDouble(result1.ToString().Split(',')[0]);
-                        double lon = Convert.ToDouble(result1.ToString().Split(',')[1]);
+                        double latt = Convert.ToDouble(result1.ToString().Split(',')[0], CultureInfo.InvariantCulture);
+                        double lon = Convert.ToDouble(result1.ToString().Split(',')[1], CultureInfo.InvariantCulture);
 
                         var locator = new Xamarin.Forms.Maps.Geocoder();
                         var address = "";

@@ -8,6 +8,7 @@ using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -62,6 +63,7 @@ namespace location
                         if (content == "\"No data\"")
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage, true);
+                            return;
                         }
                         else
                         {
@@ -120,10 +122,10 @@ namespace location
             {
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
-                // 100000 ticks is 10 milliseconds; if no fix arrives in that time, the exception
-                // is caught below and the caller receives "error".
-                var location = await locator.GetPositionAsync(TimeSpan.FromTicks(100000));
-                return (location.Latitude.ToString() + "," + location.Longitude.ToString());
+                // If no fix arrives in 10 seconds, the exception is caught below and the caller
+                // receives "error". The numbers keep dot decimals in every culture.
+                var location = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                return (location.Latitude.ToString(CultureInfo.InvariantCulture) + "," + location.Longitude.ToString(CultureInfo.InvariantCulture));
             }
             catch (Exception a)
             {
@@ -177,8 +179,8 @@ namespace location
                     // The split relies on location() joining latitude and longitude with a single
                     // comma and on "error" having been returned early, so a reading here always
                     // has both parts.
-                    double lat = Convert.ToDouble(ll.ToString().Split(',')[0]);
-                    double log = Convert.ToDouble(ll.ToString().Split(',')[1]);
+                    double lat = Convert.ToDouble(ll.ToString().Split(',')[0], CultureInfo.InvariantCulture);
+                    double log = Convert.ToDouble(ll.ToString().Split(',')[1], CultureInfo.InvariantCulture);
                     
                     Xamarin.Forms.Maps.Geocoder geocoder = new Xamarin.Forms.Maps.Geocoder();
                     string addr = "";
@@ -191,10 +193,8 @@ namespace location
                         addr = addr + address + "  ";
                     }
                     var user = _sqLiteConnection.Get<Login_sql>(1);
-                    // Convert.ToInt32 gives 0 when tot.Text is null (the expense box never
-                    // filled), but throws on an empty or non-numeric string; the outer catch then
-                    // shows "something went wrong" and nothing is sent.
-                    var url = new Uri(App.BaseApi + "Current_punch?Client_place=" + QueryValue(place.Text.Trim()) + "&Client_name=" + QueryValue(c_name.Text.Trim()) + "&job_desc=" + QueryValue(desc.Text.Trim()) + "&user_id=null" + "&user_name=" + QueryValue(user.User_name) + "&phone_number=" + QueryValue(user.phone_no) + "&latitude_longitude=" + QueryValue(ll.ToString()) + "&address=" + QueryValue(addr)+ "&exp_from="+QueryValue(frm.Text)+ "&exp_to="+QueryValue(to.Text)+ "&exp_total="+Convert.ToInt32(tot.Text)+ "&exp_remark="+QueryValue(remark.Text));
+                    // The expense total is sent as typed, or 0 when the box is empty.
+                    var url = new Uri(App.BaseApi + "Current_punch?Client_place=" + QueryValue(place.Text.Trim()) + "&Client_name=" + QueryValue(c_name.Text.Trim()) + "&job_desc=" + QueryValue(desc.Text.Trim()) + "&user_id=null" + "&user_name=" + QueryValue(user.User_name) + "&phone_number=" + QueryValue(user.phone_no) + "&latitude_longitude=" + QueryValue(ll.ToString()) + "&address=" + QueryValue(addr)+ "&exp_from="+QueryValue(frm.Text)+ "&exp_to="+QueryValue(to.Text)+ "&exp_total="+QueryValue(string.IsNullOrEmpty(tot.Text) ? "0" : tot.Text)+ "&exp_remark="+QueryValue(remark.Text));
                     using (HttpClient client = new HttpClient())
                     {
                         string content = await client.GetStringAsync(url);

@@ -147,8 +147,8 @@ namespace location
 
                 // The null test is on the tapped item, not on x. If the tapped job is unticked,
                 // every row with the same tbl_id and phone_no is ticked. Otherwise the else branch
-                // unticks them.
-                var statusCheck = st_list.Where(x => x.tbl_id == id.tbl_id && x.phone_no == id.phone_no && id.img_src == null);
+                // unticks them. The rows are listed before the loop ticks the tapped one.
+                var statusCheck = st_list.Where(x => x.tbl_id == id.tbl_id && x.phone_no == id.phone_no && id.img_src == null).ToList();
                 if (statusCheck.Any())
                 {
                     foreach (var status in statusCheck)

@@ -1,5 +1,5 @@
-// Stand-in for Plugin.Geolocator: answers the device's GPS fix, set by the device; no fix when
-// the GPS is off.
+// Stand-in for Plugin.Geolocator: answers the device's GPS fix, set by the device, after the
+// time a fix takes; no fix when the GPS is off or the timeout is shorter.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -29,12 +29,21 @@ namespace Plugin.Geolocator
         // The fix the device reports; null while the GPS is off.
         public Position Fix { get; set; }
 
-        public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
+        // A fix takes this long to come; a shorter timeout ends without one.
+        static readonly TimeSpan FixTime = TimeSpan.FromMilliseconds(100);
+
+        public async Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
         {
             var fix = Fix;
             if (fix == null)
                 throw new GeolocationException("Location is unavailable");
-            return Task.FromResult(new Position { Latitude = fix.Latitude, Longitude = fix.Longitude });
+            if (timeout < FixTime)
+            {
+                await Task.Delay(timeout.Value);
+                throw new TaskCanceledException("No fix within the timeout");
+            }
+            await Task.Delay(FixTime);
+            return new Position { Latitude = fix.Latitude, Longitude = fix.Longitude };
         }
     }
 

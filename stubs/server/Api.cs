@@ -30,10 +30,15 @@ namespace LocationServer
             var app = builder.Build();
             var store = new Store();
 
-            app.MapPost("/api/login", async Task<IResult> (HttpContext c) => Answer(store.SignUp(await Body<Account>(c))));
-            app.MapGet("/api/login", (HttpContext c) => c.Request.Query.ContainsKey("phone_no")
-                ? Answer(store.SignIn(c.Request.Query["phone_no"], c.Request.Query["Pwd"], c.Request.Query["Token"]))
-                : Answer(store.Staff()));
+            // Sign-in posts a form (phone_no, Pwd, Token); sign-up posts its JSON body.
+            app.MapPost("/api/login", async Task<IResult> (HttpContext c) =>
+            {
+                if (!c.Request.HasFormContentType)
+                    return Answer(store.SignUp(await Body<Account>(c)));
+                var form = await c.Request.ReadFormAsync();
+                return Answer(store.SignIn(form["phone_no"], form["Pwd"], form["Token"]));
+            });
+            app.MapGet("/api/login", () => Answer(store.Staff()));
             app.MapGet("/Location/Profile_pic/{file}", (string file) =>
             {
                 var bytes = file == "avatar04.png" ? Placeholder : store.Picture(file);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using AndroidHost;
 using Xunit;
 
@@ -6,6 +7,13 @@ namespace location.Tests
 {
     public class AdminJobTests
     {
+        // Runs the phones in a culture that writes decimals with a comma.
+        sealed class CommaCulture : IDisposable
+        {
+            public CommaCulture() { CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE"); }
+            public void Dispose() { CultureInfo.DefaultThreadCurrentCulture = null; }
+        }
+
         static Phone Admin(Harness h)
         {
             var phone = h.Device("boss");
@@ -77,11 +85,18 @@ namespace location.Tests
         [Fact]
         public void Staff_route_pins_each_move_of_the_day_and_draws_the_line()
         {
+            using (new CommaCulture())
             using (var h = new Harness())
             {
                 var ravi = h.Staff("Ravi", "9876543210");
                 ravi.Do("gps 12.5,77.5");
                 h.PunchIn(ravi);
+                ravi.Do("gps 13.25,78.5");
+                ravi.Do("tap md-camera-alt");
+                ravi.Do("type place Acme");
+                ravi.Do("type c_name Mr Rao");
+                ravi.Do("type desc Demo");
+                ravi.Do("tap Submit");
                 var admin = Admin(h);
                 admin.Do("tap md-directions-walk");
                 admin.Do("pick user_picker Ravi");
@@ -91,8 +106,9 @@ namespace location.Tests
                 var route = admin.Do("tap Get Route");
                 Assert.Contains("== Route ==", route);
                 Assert.Matches(@"pin: Ravi\(.*\) @ 12\.9716,77\.5946", route);
-                Assert.Matches(@"pin: Ravi\(.*\) @ 12\.5,77\.5", route);
-                Assert.Contains("route: 12.9716,77.5946 -> 12.5,77.5", route);
+                Assert.Matches(@"pin: Ravi\(.*\) @ 12\.5,77\.5 \(Near 12\.5,77\.5\)", route);
+                Assert.Matches(@"pin: Ravi\(.*\) @ 13\.25,78\.5 \(Near 13\.25,78\.5\)", route);
+                Assert.Contains("route: 12.9716,77.5946 -> 12.5,77.5 -> 13.25,78.5", route);
             }
         }
 
@@ -137,7 +153,7 @@ namespace location.Tests
                 ravi.Do("tap Submit");
                 var admin = Admin(h);
                 admin.Do("tap md-today");
-                admin.Do("tap Punch of employee");
+                Assert.DoesNotContain("please select the staff", admin.Do("tap Punch of employee"));
                 var visits = admin.Do("pick user_picker Ravi");
                 Assert.Contains("Client Place  :  Acme Works | Client Name  :  Mr Rao | Job Description  :  Demo | Expenditure From : Office | Expenditure To : Acme | Total Expense: 250 | Expense Remark: Taxi", visits);
             }

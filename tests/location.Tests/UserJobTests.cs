@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace location.Tests
@@ -15,12 +16,16 @@ namespace location.Tests
                 phone.Do("type phone1 98765");
                 phone.Do("type email_id ravi-at-example");
                 phone.Do("type Pwd1 pw");
-                var screen = phone.Do("tap Sign Up");
-                Assert.Contains("please select type of user", screen);
-                screen = phone.Do("pick picker_type user") + phone.Do("tap Sign Up");
-                Assert.Contains("please select profile image", screen);
-                Assert.Contains("please Enter proper Email", screen);
-                Assert.Contains("please Enter proper phone no.", screen);
+                // Each refused tap stops at its first failed check, with one alert.
+                string Refused() { var screen = phone.Do("tap Sign Up"); Assert.Single(Regex.Matches(screen, "alert:")); return screen; }
+                Assert.Contains("please select type of user", Refused());
+                phone.Do("pick picker_type user");
+                Assert.Contains("please select profile image", Refused());
+                phone.Do("photo " + h.Photo);
+                phone.Do("tap camicon.png");
+                Assert.Contains("please Enter proper Email", Refused());
+                phone.Do("type email_id ravi@example.com");
+                Assert.Contains("please Enter proper phone no.", Refused());
 
                 Assert.Contains("== Home ==", h.SignUp(phone, "Ravi", "9876543210", "user"));
                 phone.Do("tap md-lock-open");
@@ -163,7 +168,7 @@ namespace location.Tests
                 phone.Do("type c_name Mr Rao");
                 phone.Do("type desc Demo");
                 phone.Do("tap Click here to Add Expense");
-                phone.Do("type tot 250");
+                phone.Do("type tot 12.50");
                 Assert.Contains("updated successfully", phone.Do("tap Submit"));
                 var visits = phone.Do("tap md-camera-alt");
                 Assert.Contains("Client Place  :  Acme Works | Client Name  :  Mr Rao | Job Description  :  Demo", visits);

@@ -148,15 +148,14 @@ namespace location.ADMIN
                     await DisplayAlert("Notification", "please select the staff", "OK");
                     return; 
                 }
-                // A single space counts as empty, but longer whitespace-only text passes and
-                // becomes empty after the Trim below.
-                if (ent_location.Text == " " || ent_location.Text == null || ent_location.Text.Length == 0)
+                // Text that is empty or only whitespace counts as empty.
+                if (string.IsNullOrWhiteSpace(ent_location.Text))
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please enter job location", "OK");
                     return; 
                 }
-                if (ent_detail.Text == " " || ent_detail.Text == null || ent_detail.Text.Length == 0)
+                if (string.IsNullOrWhiteSpace(ent_detail.Text))
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please enter job description", "OK");

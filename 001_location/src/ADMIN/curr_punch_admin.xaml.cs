@@ -48,12 +48,15 @@ namespace location.ADMIN
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage);
                             await DisplayAlert("Notification", "something went wrong", "OK");
+                            return;
                         }
                         else
                         {
                             // Appearing can fire many times, so the list and picker items are
                             // cleared first. Without this, staff would appear more than once and
-                            // the offset from the placeholder would break.
+                            // the offset from the placeholder would break. The selection handler
+                            // is detached meanwhile, as no one picks a staff member here.
+                            user_picker.SelectedIndexChanged -= user_picker_SelectedIndexChanged;
                             dt_list.Clear();
 
                             user_picker.Items.Clear();
@@ -69,6 +72,7 @@ namespace location.ADMIN
                                 user_picker.Items.Add(item.user_name);
                             }
                             user_picker.SelectedIndex = 0;
+                            user_picker.SelectedIndexChanged += user_picker_SelectedIndexChanged;
                         }
                     }
                     await Navigation.RemovePopupPageAsync(loadingPage);
@@ -135,6 +139,7 @@ namespace location.ADMIN
                             {
                                
                                 await Navigation.RemovePopupPageAsync(loadingPage);
+                                return;
                             }
                             else
                             {
@@ -178,7 +183,6 @@ namespace location.ADMIN
                         await Navigation.RemovePopupPageAsync(loadingPage);
                     }
                 }
-                await Navigation.RemovePopupPageAsync(loadingPage);
 
             }
             catch (Exception)

@@ -52,6 +52,7 @@ namespace location.ADMIN
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage);
                             await DisplayAlert("Notification", "something went wrong", "OK");
+                            return;
                         }
                         else
                         {
@@ -124,7 +125,7 @@ namespace location.ADMIN
                         // Cleared before the request, so a failed or empty load leaves no jobs
                         // from an earlier staff member in the list.
                         st_list.Clear();
-                        var rest_url = new Uri(App.BaseApi + "pending_job?phone_no=" + uid_value + "&admin={admin}");
+                        var rest_url = new Uri(App.BaseApi + "pending_job?phone_no=" + Uri.EscapeDataString(uid_value ?? "") + "&admin={admin}");
                         using (var client = new HttpClient())
                         {
                             String Sresult = await client.GetStringAsync(rest_url);
@@ -137,6 +138,7 @@ namespace location.ADMIN
                                 // Hides the list so jobs from an earlier pick are not left on
                                 // screen.
                                 ListView1.IsVisible = false;
+                                return;
                             }
                             else
                             {
@@ -189,9 +191,9 @@ namespace location.ADMIN
 
             if (demo == 1)
             {
-                // If the exception came after the loading popup was already removed, this call
-                // runs on a popup that is no longer shown.
-                await Navigation.RemovePopupPageAsync(loadingPage);
+                // The exception may have come after the loading popup was removed, so all popups
+                // are removed rather than only the loading popup.
+                await Navigation.PopAllPopupAsync();
                 await DisplayAlert("Notification", "something went wrong", "OK");
             }
         }

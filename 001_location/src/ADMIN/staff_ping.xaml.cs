@@ -2,6 +2,7 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -18,7 +19,7 @@ namespace location.ADMIN
         {
             InitializeComponent();
             // Loading runs on Appearing, not in the constructor, so it repeats each time the page
-            // appears and adds new pins on top of the old ones.
+            // appears, clearing the old pins first.
             Appearing += Staff_ping_AppearingAsync;
             new_list = new ObservableCollection<sf_ping_common_location>();
         }
@@ -65,7 +66,8 @@ namespace location.ADMIN
             {
                 if (status == "Connected")
                 {
-
+                    new_list.Clear();
+                    customMap.Pins.Clear();
                     var uri = new Uri(App.BaseApi + "staff_locaton_by_admin/all_staff_location");
                     using (var client = new HttpClient())
                     {
@@ -85,8 +87,8 @@ namespace location.ADMIN
                         foreach (var item in allcity)
                         {
 
-                            var item_lat_log_1 = Convert.ToDouble(item.latitude_longitude.ToString().Split(',')[0]);
-                            var item_lat_log_2 = Convert.ToDouble(item.latitude_longitude.ToString().Split(',')[1]);
+                            var item_lat_log_1 = Convert.ToDouble(item.latitude_longitude.ToString().Split(',')[0], CultureInfo.InvariantCulture);
+                            var item_lat_log_2 = Convert.ToDouble(item.latitude_longitude.ToString().Split(',')[1], CultureInfo.InvariantCulture);
                             // Every report is compared with every other report at the same
                             // address, so each group is walked once for each member; the user_name
                             // check below keeps the repeats from adding duplicates.
@@ -95,35 +97,33 @@ namespace location.ADMIN
                             {
                                 if (new_list.Count() == 0)
                                 {
-                                    // Times are built from Hour and Minute without padding, so
-                                    // 9:05 is shown as "9:5".
-                                    new_list.Add(new sf_ping_common_location {address=item11.address,cur_date=item11.cur_date.Hour+":"+item11.cur_date.Minute,latitude_longitude=item11.latitude_longitude,phone_no=item11.phone_no,user_name=item11.user_name,name_time=item11.user_name+"("+item11.cur_date.Hour+":"+item11.cur_date.Minute+")" });
+                                    // Times are built from Hour and the two-digit Minute, so
+                                    // 9:05 is shown as "9:05".
+                                    new_list.Add(new sf_ping_common_location {address=item11.address,cur_date=item11.cur_date.Hour+":"+item11.cur_date.Minute.ToString("00"),latitude_longitude=item11.latitude_longitude,phone_no=item11.phone_no,user_name=item11.user_name,name_time=item11.user_name+"("+item11.cur_date.Hour+":"+item11.cur_date.Minute.ToString("00")+")" });
                                 }
                                 else  
                                 {
-                                    // Matching uses Contains, not equality, so an address that is
-                                    // a substring of an earlier one joins that earlier pin.
-                                    var res= new_list.Where(c => c.address.Contains(item11.address));
+                                    // An entry with the same address gets this report.
+                                    var res= new_list.Where(c => c.address == item11.address);
                                     if (res.Any())
                                     {
-                                        if (!new_list.Where(c => c.user_name.Contains(item11.user_name)).Any())
+                                        if (!res.FirstOrDefault().user_name.Split('|').Contains(item11.user_name))
                                         {
-                                            // Runs only when this address already has an entry and
-                                            // no entry anywhere has a user_name containing this
-                                            // one, so a repeat report from a listed person is
-                                            // dropped. Fields are joined with "|" in the same
-                                            // order, so position k in each field belongs to the
-                                            // same person.
-                                            res.FirstOrDefault().cur_date = res.FirstOrDefault().cur_date +"|"+ item11.cur_date.Hour + ":" + item11.cur_date.Minute;
+                                            // Runs only when this address already has an entry
+                                            // that does not list this user_name, so a repeat
+                                            // report from a listed person is dropped. Fields are
+                                            // joined with "|" in the same order, so position k in
+                                            // each field belongs to the same person.
+                                            res.FirstOrDefault().cur_date = res.FirstOrDefault().cur_date +"|"+ item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00");
                                             res.FirstOrDefault().latitude_longitude = res.FirstOrDefault().latitude_longitude +"|"+ item11.latitude_longitude;
                                             res.FirstOrDefault().phone_no = res.FirstOrDefault().phone_no +"|"+ item11.phone_no;
                                             res.FirstOrDefault().user_name = res.FirstOrDefault().user_name +"|"+item11.user_name;
-                                            res.FirstOrDefault().name_time = res.FirstOrDefault().name_time + "|" + item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute + ")";
+                                            res.FirstOrDefault().name_time = res.FirstOrDefault().name_time + "|" + item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00") + ")";
                                         }
                                     }
                                     else
                                     {
-                                        new_list.Add(new sf_ping_common_location { address = item11.address, cur_date = item11.cur_date.Hour + ":" + item11.cur_date.Minute, latitude_longitude = item11.latitude_longitude, phone_no = item11.phone_no, user_name = item11.user_name, name_time = item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute + ")" });
+                                        new_list.Add(new sf_ping_common_location { address = item11.address, cur_date = item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00"), latitude_longitude = item11.latitude_longitude, phone_no = item11.phone_no, user_name = item11.user_name, name_time = item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00") + ")" });
                                     }
                                 }
                               
@@ -135,8 +135,8 @@ namespace location.ADMIN
                             // latitude_longitude may hold several "lat,lng" pairs joined by "|";
                             // the pin uses only the first pair, so a shared pin sits where the
                             // first person at that address reported.
-                            var item_lat_log_1_1 = Convert.ToDouble(item1.latitude_longitude.Split('|')[0].Split(',')[0]);
-                            var item_lat_log_2_1 = Convert.ToDouble(item1.latitude_longitude.Split('|')[0].Split(',')[1]);
+                            var item_lat_log_1_1 = Convert.ToDouble(item1.latitude_longitude.Split('|')[0].Split(',')[0], CultureInfo.InvariantCulture);
+                            var item_lat_log_2_1 = Convert.ToDouble(item1.latitude_longitude.Split('|')[0].Split(',')[1], CultureInfo.InvariantCulture);
                             var customPin1 = new Xamarin.Forms.Maps.Pin
                             {
                                 Type = Xamarin.Forms.Maps.PinType.Place,
@@ -152,8 +152,8 @@ namespace location.ADMIN
                         // recent" depends on the server returning reports in time order. An empty
                         // array gives null here and the catch block handles it.
                         var lastdata = allcity.LastOrDefault();
-                        var item_lat_log_1_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[0]);
-                        var item_lat_log_2_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[1]);
+                        var item_lat_log_1_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[0], CultureInfo.InvariantCulture);
+                        var item_lat_log_2_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[1], CultureInfo.InvariantCulture);
                         customMap.MoveToRegion(Xamarin.Forms.Maps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.Maps.Position(item_lat_log_1_lastdata, item_lat_log_2_lastdata), Xamarin.Forms.Maps.Distance.FromMiles(15)));
 
                         await Navigation.RemovePopupPageAsync(page);

@@ -51,6 +51,7 @@ namespace location.ADMIN
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage);
                             await DisplayAlert("Notification", "something went wrong", "OK");
+                            return;
                         }
                         else
                         {
@@ -138,7 +139,7 @@ namespace location.ADMIN
                     // Mar 2024"; the day is padded to two digits and the month is abbreviated in
                     // English.
                     string today = mnt+" "+getMonthName(DateTime.Now.Month.ToString()) + " " + DateTime.Now.Year;
-                    Uri uri = new Uri(App.BaseApi + "Punch?phone_no=" + phoneno);
+                    Uri uri = new Uri(App.BaseApi + "Punch?phone_no=" + Uri.EscapeDataString(phoneno ?? ""));
                     using (HttpClient client = new HttpClient())
                     {
                         var response = await client.GetStringAsync(uri);
@@ -151,6 +152,7 @@ namespace location.ADMIN
                             await DisplayAlert("Notification", "No record found for the staff", "OK");
                             ListView1.IsVisible = false;
                             summary_stack.IsVisible = false;
+                            return;
                         }
                         else
                         {
@@ -221,7 +223,8 @@ namespace location.ADMIN
 
             if (statuscode == 1)
             {
-                await Navigation.RemovePopupPageAsync(loadingPage);
+                // As on appearing, the popup may already be removed, so all popups are cleared.
+                await Navigation.PopAllPopupAsync();
                 await DisplayAlert("Notification", "something went wrong", "OK");
             }
 

@@ -4,6 +4,7 @@ using FFImageLoading.Transformations;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using location.Classess;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -36,14 +37,14 @@ namespace location.ADMIN
                 if(is_first)
                 {
                    
-                    temp_lat = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 0 ] );
-                    temp_lng = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 1 ] );
+                    temp_lat = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 0 ], CultureInfo.InvariantCulture );
+                    temp_lng = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 1 ], CultureInfo.InvariantCulture );
                     Pin pin1 = new Pin
                     {
                         Type = PinType.Place,
                         Position = new Position( temp_lat, temp_lng ),
 
-                        Label = s.user_name + "(" + s.cur_date.Hour + ":" + s.cur_date.Minute + ":" + s.cur_date.Millisecond+")",
+                        Label = s.user_name + "(" + s.cur_date.Hour + ":" + s.cur_date.Minute + ":" + s.cur_date.Second+")",
                         Address = s.address,
                         Id = s.cur_date
                     };
@@ -51,16 +52,16 @@ namespace location.ADMIN
                     customMap.RouteCoordinates.Add( pin1.Position );
                     is_first = false;
                 }
-                else if ( ( s.latitude_longitude != temp_lat + "," + temp_lng ) )
+                else if ( ( s.latitude_longitude != temp_lat.ToString( CultureInfo.InvariantCulture ) + "," + temp_lng.ToString( CultureInfo.InvariantCulture ) ) )
                 {
-                    temp_lat = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 0 ] );
-                    temp_lng = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 1 ] );
+                    temp_lat = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 0 ], CultureInfo.InvariantCulture );
+                    temp_lng = Convert.ToDouble( s.latitude_longitude.ToString( ).Split( ',' )[ 1 ], CultureInfo.InvariantCulture );
                     Pin pin1 = new Pin
                     {
                         Type = PinType.Place,
                         Position = new Position( temp_lat, temp_lng ),
 
-                        Label = s.user_name + "(" + s.cur_date.Hour + ":" + s.cur_date.Minute + ":" + s.cur_date.Millisecond+")",
+                        Label = s.user_name + "(" + s.cur_date.Hour + ":" + s.cur_date.Minute + ":" + s.cur_date.Second+")",
                         Address = s.address,
                         Id = s.cur_date
                     };

@@ -122,8 +122,8 @@ namespace location.ADMIN
                     if ( networkConnection == "Connected" )
                     {
 
-                        // phone_no and date go into the query string as they are.
-                        Uri uri = new Uri( App.BaseApi + "staff_locaton_by_admin/single_staff_datewise_location?phone_no=" + phn_no + "&date=" + date );
+                        // phone_no is escaped; the date goes into the query string as it is.
+                        Uri uri = new Uri( App.BaseApi + "staff_locaton_by_admin/single_staff_datewise_location?phone_no=" + Uri.EscapeDataString( phn_no ?? "" ) + "&date=" + date );
                         using ( var client = new HttpClient( ) )
                         {
                             string response = await client.GetStringAsync( uri );
