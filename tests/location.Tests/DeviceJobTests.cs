@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
 using SQLite;
 using Xunit;
 using XamarinForms.SQLite;
@@ -69,6 +71,23 @@ namespace location.Tests
                 phone.Do("type phone_no 9876543210");
                 phone.Do("type Pwd pw9876543210");
                 Assert.Contains("No Token is Generated", phone.Do("tap Sign In"));
+            }
+        }
+
+        [Fact]
+        public async Task A_push_whose_picture_cannot_be_fetched_is_still_shown()
+        {
+            using (var h = new Harness())
+            using (var client = new HttpClient())
+            {
+                h.Staff("Ravi", "9876543210");
+                string token;
+                using (var db = Storage(h, "ravi"))
+                    token = db.Table<Firebase_token_sqllite>().First().token;
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("key", "=k");
+                var body = "{\"to\":\"" + token + "\",\"data\":{\"title\":\"Hello\",\"body\":\"Come in\",\"img_url\":\"" + h.Url + "none.png\"}}";
+                (await client.PostAsync(h.Url + "fcm/send", new StringContent(body))).EnsureSuccessStatusCode();
+                Assert.Contains("notification: Hello: Come in", h.Device("ravi").Screen());
             }
         }
 

@@ -181,30 +181,35 @@ namespace location.Droid.interface_android
                     var filename = (img_path).Substring((img_path.LastIndexOf('/')) + 1);
 
 
-                using (var client = new HttpClient())
+                    // A picture that cannot be fetched or stored leaves the notification without it.
+                    try
                     {
-                        byte[] imageBytes = await client.GetByteArrayAsync(URLString);
-                        byt = imageBytes;
+                        using (var client = new HttpClient())
+                        {
+                            byte[] imageBytes = await client.GetByteArrayAsync(URLString);
+                            byt = imageBytes;
 
-                    }
+                        }
 
                     
-                    Java.IO.File folderPath = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath +
-                      "/Receiving/media/image");
-                    if (!folderPath.Exists())
-                    {
-                        folderPath.Mkdirs();
+                        Java.IO.File folderPath = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath +
+                          "/Receiving/media/image");
+                        if (!folderPath.Exists())
+                        {
+                            folderPath.Mkdirs();
+                        }
+                        string folder = folderPath.ToString();
+
+
+                        var path = System.IO.Path.Combine(folder, filename);
+
+                        System.IO.File.WriteAllBytes(path, byt);
+                        picStyle.BigPicture(BitmapFactory.DecodeFile(path, options));
+                        picStyle.SetSummaryText(text);
+
+                        notificationBuilder.SetStyle(picStyle);
                     }
-                    string folder = folderPath.ToString();
-
-
-                    var path = System.IO.Path.Combine(folder, filename);
-
-                    System.IO.File.WriteAllBytes(path, byt);
-                    picStyle.BigPicture(BitmapFactory.DecodeFile(path, options));
-                    picStyle.SetSummaryText(text);
-
-                    notificationBuilder.SetStyle(picStyle);
+                    catch (Exception) { }
                 }
                 var notificationManager = (NotificationManager)context.GetSystemService(Context.NotificationService);
                 notificationManager.Notify(inc, notificationBuilder.Build());
