@@ -157,13 +157,13 @@ namespace location.Droid.interface_android
                 .SetContentIntent(pendingIntent);
                 notificationBuilder.SetDefaults(NotificationDefaults.Sound | NotificationDefaults.Vibrate);
                 notificationBuilder.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Ringtone));
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 16)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 {
                     var bigtextstyleNotification = new Notification.BigTextStyle();
                     bigtextstyleNotification.BigText(text);                 
                     notificationBuilder.SetStyle(bigtextstyleNotification);
                 }
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     notificationBuilder.SetChannelId("DefaultChannel");
                 }
@@ -177,8 +177,7 @@ namespace location.Droid.interface_android
                     {
                         InSampleSize = 2
                     };
-                    var URLString = img_path;
-                    var filename = (img_path).Substring((img_path.LastIndexOf('/')) + 1);
+                    var filename = img_path.Substring(img_path.LastIndexOf('/') + 1);
 
 
                     // A picture that cannot be fetched or stored leaves the notification without it.
@@ -186,8 +185,7 @@ namespace location.Droid.interface_android
                     {
                         using (var client = new HttpClient())
                         {
-                            byte[] imageBytes = await client.GetByteArrayAsync(URLString);
-                            byt = imageBytes;
+                            byt = await client.GetByteArrayAsync(img_path);
 
                         }
 
