@@ -123,8 +123,8 @@ namespace location.Droid
                                 if (content != "\"error\"")
                                 {
 
-                                    user_detail_notify_cls.RootObject[] geofenceObj = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
-                                    foreach (var a in geofenceObj)
+                                    user_detail_notify_cls.RootObject[] staff_list = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
+                                    foreach (var a in staff_list)
                                     {
 
                                         using (var client_noti_send = new HttpClient())
@@ -170,8 +170,8 @@ namespace location.Droid
                                 if (content != "\"error\"")
                                 {
 
-                                    user_detail_notify_cls.RootObject[] geofenceObj = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
-                                    foreach (var a in geofenceObj)
+                                    user_detail_notify_cls.RootObject[] staff_list = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
+                                    foreach (var a in staff_list)
                                     {
 
                                         using (var client_noti_send = new HttpClient())
@@ -206,8 +206,8 @@ namespace location.Droid
                                 if (content != "\"error\"")
                                 {
 
-                                    user_detail_notify_cls.RootObject[] geofenceObj = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
-                                    foreach (var a in geofenceObj)
+                                    user_detail_notify_cls.RootObject[] staff_list = JsonConvert.DeserializeObject<user_detail_notify_cls.RootObject[]>(content);
+                                    foreach (var a in staff_list)
                                     {
 
                                         using (var client_noti_send = new HttpClient())

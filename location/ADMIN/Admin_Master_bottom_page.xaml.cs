@@ -80,10 +80,10 @@ namespace location.ADMIN
                     Uri url = new Uri(App.BaseApi + "login");
                     using (var client = new HttpClient()) //Instantitate a new client for our Web API function call
                     {
-                        var leaveJson = await client.GetStringAsync(url);
+                        var staff_json = await client.GetStringAsync(url);
                         // The server returns the JSON string "error", quotes included, to signal
                         // failure instead of an employee array.
-                        if(leaveJson == "\"error\"")
+                        if(staff_json == "\"error\"")
                         {
                             await Navigation.RemovePopupPageAsync(loadingPage);
                             await DisplayAlert("Notification", "something went wrong", "OK");
@@ -97,11 +97,11 @@ namespace location.ADMIN
                         // more than its position in dt_list; save_btn_clicked depends on this
                         // offset.
                         user_picker.Items.Add("Select the staff");
-                        var employee = JsonConvert.DeserializeObject<login_local_cls[]>(leaveJson);
-                        foreach (var leaves in employee)
+                        var employee = JsonConvert.DeserializeObject<login_local_cls[]>(staff_json);
+                        foreach (var staff in employee)
                         {
-                            dt_list.Add(leaves);
-                            user_picker.Items.Add(leaves.user_name);
+                            dt_list.Add(staff);
+                            user_picker.Items.Add(staff.user_name);
                         }
                         user_picker.SelectedIndex = 0;
                     }

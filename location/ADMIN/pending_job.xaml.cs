@@ -36,7 +36,7 @@ namespace location.ADMIN
         {
             LoadingPopupPage loadingPage = new LoadingPopupPage();
             await Navigation.PushPopupAsync(loadingPage);
-            int demo = 0;
+            int others_error = 0;
             try
             {
                 if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
@@ -82,10 +82,10 @@ namespace location.ADMIN
             }
             catch (Exception)
             {
-                demo = 1;
+                others_error = 1;
             }
 
-            if (demo == 1)
+            if (others_error == 1)
             {
                 // Which popups are still open is unknown after an exception, so all of them are
                 // removed rather than only the loading popup.
@@ -102,14 +102,14 @@ namespace location.ADMIN
         {
             LoadingPopupPage loadingPage = new LoadingPopupPage();
             await Navigation.PushPopupAsync(loadingPage);
-            int demo = 0;
+            int others_error = 0;
             try
 
             {
-                int demo43 = user_picker.SelectedIndex;
+                int selected_index = user_picker.SelectedIndex;
                 // Index 0 is the prompt and -1 means nothing is selected; neither maps to a staff
                 // member.
-                if (demo43 == -1 || demo43 == 0)
+                if (selected_index == -1 || selected_index == 0)
                 {
                     await Navigation.RemovePopupPageAsync(loadingPage);
                     await DisplayAlert("Notification", "please select the staff", "OK");
@@ -119,7 +119,7 @@ namespace location.ADMIN
                     // Subtracts one to skip the prompt entry: picker index 3 reads dt_list element
                     // 2. This holds only while dt_list and the picker items are filled together in
                     // the same order.
-                    string uid_value = dt_list.ElementAt(demo43 - 1).phone_no;
+                    string uid_value = dt_list.ElementAt(selected_index - 1).phone_no;
                     if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
                     {
                         // Cleared before the request, so a failed or empty load leaves no jobs
@@ -186,10 +186,10 @@ namespace location.ADMIN
             }
             catch (Exception)
             {
-                demo = 1;
+                others_error = 1;
             }
 
-            if (demo == 1)
+            if (others_error == 1)
             {
                 // The exception may have come after the loading popup was removed, so all popups
                 // are removed rather than only the loading popup.

@@ -83,8 +83,8 @@ namespace location.ADMIN
                             Navigation.RemovePage(this);
                             return;
                         }
-                        var allcity = Newtonsoft.Json.JsonConvert.DeserializeObject<sf_ping[]>(response);
-                        foreach (var item in allcity)
+                        var pings = Newtonsoft.Json.JsonConvert.DeserializeObject<sf_ping[]>(response);
+                        foreach (var item in pings)
                         {
 
                             var item_lat_log_1 = Convert.ToDouble(item.latitude_longitude.ToString().Split(',')[0], CultureInfo.InvariantCulture);
@@ -92,38 +92,38 @@ namespace location.ADMIN
                             // Every report is compared with every other report at the same
                             // address, so each group is walked once for each member; the user_name
                             // check below keeps the repeats from adding duplicates.
-                            var RevListData = allcity.Where(x => x.address==item.address).ToList();
-                            foreach (var item11 in RevListData)
+                            var same_address = pings.Where(x => x.address==item.address).ToList();
+                            foreach (var ping in same_address)
                             {
                                 if (new_list.Count() == 0)
                                 {
                                     // Times are built from Hour and the two-digit Minute, so
                                     // 9:05 is shown as "9:05".
-                                    new_list.Add(new sf_ping_common_location {address=item11.address,cur_date=item11.cur_date.Hour+":"+item11.cur_date.Minute.ToString("00"),latitude_longitude=item11.latitude_longitude,phone_no=item11.phone_no,user_name=item11.user_name,name_time=item11.user_name+"("+item11.cur_date.Hour+":"+item11.cur_date.Minute.ToString("00")+")" });
+                                    new_list.Add(new sf_ping_common_location {address=ping.address,cur_date=ping.cur_date.Hour+":"+ping.cur_date.Minute.ToString("00"),latitude_longitude=ping.latitude_longitude,phone_no=ping.phone_no,user_name=ping.user_name,name_time=ping.user_name+"("+ping.cur_date.Hour+":"+ping.cur_date.Minute.ToString("00")+")" });
                                 }
                                 else  
                                 {
                                     // An entry with the same address gets this report.
-                                    var res= new_list.Where(c => c.address == item11.address);
+                                    var res= new_list.Where(c => c.address == ping.address);
                                     if (res.Any())
                                     {
-                                        if (!res.FirstOrDefault().user_name.Split('|').Contains(item11.user_name))
+                                        if (!res.FirstOrDefault().user_name.Split('|').Contains(ping.user_name))
                                         {
                                             // Runs only when this address already has an entry
                                             // that does not list this user_name, so a repeat
                                             // report from a listed person is dropped. Fields are
                                             // joined with "|" in the same order, so position k in
                                             // each field belongs to the same person.
-                                            res.FirstOrDefault().cur_date = res.FirstOrDefault().cur_date +"|"+ item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00");
-                                            res.FirstOrDefault().latitude_longitude = res.FirstOrDefault().latitude_longitude +"|"+ item11.latitude_longitude;
-                                            res.FirstOrDefault().phone_no = res.FirstOrDefault().phone_no +"|"+ item11.phone_no;
-                                            res.FirstOrDefault().user_name = res.FirstOrDefault().user_name +"|"+item11.user_name;
-                                            res.FirstOrDefault().name_time = res.FirstOrDefault().name_time + "|" + item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00") + ")";
+                                            res.FirstOrDefault().cur_date = res.FirstOrDefault().cur_date +"|"+ ping.cur_date.Hour + ":" + ping.cur_date.Minute.ToString("00");
+                                            res.FirstOrDefault().latitude_longitude = res.FirstOrDefault().latitude_longitude +"|"+ ping.latitude_longitude;
+                                            res.FirstOrDefault().phone_no = res.FirstOrDefault().phone_no +"|"+ ping.phone_no;
+                                            res.FirstOrDefault().user_name = res.FirstOrDefault().user_name +"|"+ping.user_name;
+                                            res.FirstOrDefault().name_time = res.FirstOrDefault().name_time + "|" + ping.user_name + "(" + ping.cur_date.Hour + ":" + ping.cur_date.Minute.ToString("00") + ")";
                                         }
                                     }
                                     else
                                     {
-                                        new_list.Add(new sf_ping_common_location { address = item11.address, cur_date = item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00"), latitude_longitude = item11.latitude_longitude, phone_no = item11.phone_no, user_name = item11.user_name, name_time = item11.user_name + "(" + item11.cur_date.Hour + ":" + item11.cur_date.Minute.ToString("00") + ")" });
+                                        new_list.Add(new sf_ping_common_location { address = ping.address, cur_date = ping.cur_date.Hour + ":" + ping.cur_date.Minute.ToString("00"), latitude_longitude = ping.latitude_longitude, phone_no = ping.phone_no, user_name = ping.user_name, name_time = ping.user_name + "(" + ping.cur_date.Hour + ":" + ping.cur_date.Minute.ToString("00") + ")" });
                                     }
                                 }
                               
@@ -151,7 +151,7 @@ namespace location.ADMIN
                         // The map centres on the last element of the server array, so "most
                         // recent" depends on the server returning reports in time order. An empty
                         // array gives null here and the catch block handles it.
-                        var lastdata = allcity.LastOrDefault();
+                        var lastdata = pings.LastOrDefault();
                         var item_lat_log_1_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[0], CultureInfo.InvariantCulture);
                         var item_lat_log_2_lastdata = Convert.ToDouble(lastdata.latitude_longitude.ToString().Split(',')[1], CultureInfo.InvariantCulture);
                         customMap.MoveToRegion(Xamarin.Forms.Maps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.Maps.Position(item_lat_log_1_lastdata, item_lat_log_2_lastdata), Xamarin.Forms.Maps.Distance.FromMiles(15)));
