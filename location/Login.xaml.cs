@@ -73,7 +73,7 @@ namespace location
 
 			}
 		}
-		public async Task LocAsync1()
+		public async Task per_location_Async()
 		{
 			try
 			{
@@ -101,7 +101,7 @@ namespace location
 		}
         async void Login_AppearingAsync(object sender, EventArgs e)
 		{
-			await LocAsync1();
+			await per_location_Async();
 			await per_storage_Async();
 			await img.ScaleTo(1.4, 8000, Easing.CubicIn);
 		}

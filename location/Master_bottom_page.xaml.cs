@@ -44,7 +44,7 @@ namespace location
         /// the platform asks for it. A status of Unknown gives no alert, and any exception is
         /// swallowed so appearing goes on.
         /// </summary>
-        public async Task LocAsync1()
+        public async Task per_location_Async()
         {
 
             try
@@ -84,7 +84,7 @@ namespace location
         private async void Master_bottom_page_Appearing(object sender, EventArgs e)
         {
 
-            await LocAsync1();
+            await per_location_Async();
             //open loading popup here
             LoadingPopupPage loadingPage = new LoadingPopupPage();
             await this.Navigation.PushPopupAsync(loadingPage);
@@ -549,7 +549,7 @@ namespace location
                             {
                                 foreach (var i in data2)
                                 {
-                                    var datass = _sqLiteConnection.Get<XamarinForms.SQLite.Punch_sql>(i);
+                                    var stored_punch = _sqLiteConnection.Get<XamarinForms.SQLite.Punch_sql>(i);
 
                                     // Update replaces every column, so the IN fields and login
                                     // stamp are copied from the stored row to keep them. Only the
@@ -557,16 +557,16 @@ namespace location
                                     _sqLiteConnection.Update(new XamarinForms.SQLite.Punch_sql
                                     {
                                         ID = i,
-                                        Address_IN = datass.Address_IN,
+                                        Address_IN = stored_punch.Address_IN,
                                         Address_OUT = address,
-                                        Latitude_longitude_IN = datass.Latitude_longitude_IN,
+                                        Latitude_longitude_IN = stored_punch.Latitude_longitude_IN,
                                         Latitude_longitude_OUT = result1,
-                                        photo_path_IN = datass.photo_path_IN,
+                                        photo_path_IN = stored_punch.photo_path_IN,
                                         photo_path_OUT = id_name + "_OUT.jpg",
                                         tbl_id = id_name,
                                         Phone_no = data.phone_no,
                                         User_name = data.User_name,
-                                        login = datass.login,
+                                        login = stored_punch.login,
                                         logout = DateTime.Now.ToString(),
                                         databyte = fileData_M
                                     });
@@ -658,8 +658,8 @@ namespace location
             if(answer == true)
             {
                 //for logout
-                var famount5 = "Login_sql";
-                var result5 = _sqLiteConnection.GetTableInfo(famount5);
+                var login_table = "Login_sql";
+                var result5 = _sqLiteConnection.GetTableInfo(login_table);
                 if (result5.Any())
                 {
                     // Update replaces the whole row, so fields other than ID and phone_no are
@@ -671,8 +671,8 @@ namespace location
                     });
                 }
 
-                var famount4 = "Punch_sql";
-                var result4 = _sqLiteConnection.GetTableInfo(famount4);
+                var punch_table = "Punch_sql";
+                var result4 = _sqLiteConnection.GetTableInfo(punch_table);
                 if (result4.Any())
                 {
                     // A dropped table no longer exists, so code that later reads it must create it
@@ -680,15 +680,15 @@ namespace location
                     _sqLiteConnection.DropTable<XamarinForms.SQLite.Punch_sql>();
                 }
 
-                var famount2 = "Pending_job_sql";
-                var result2 = _sqLiteConnection.GetTableInfo(famount2);
+                var job_table = "Pending_job_sql";
+                var result2 = _sqLiteConnection.GetTableInfo(job_table);
                 if (result2.Any())
                 {
                     _sqLiteConnection.DropTable<XamarinForms.SQLite.Pending_job_sql>();
                 }
 
-                var famount = "Firebase_token_sqllite";
-                var result = _sqLiteConnection.GetTableInfo(famount);
+                var token_table = "Firebase_token_sqllite";
+                var result = _sqLiteConnection.GetTableInfo(token_table);
                 if (result.Any())
                 {
                     _sqLiteConnection.DropTable<XamarinForms.SQLite.Pending_job_sql>();

@@ -67,8 +67,8 @@ namespace location
                         }
                         else
                         {
-                            current_punch_cls[] current_punch_cls = JsonConvert.DeserializeObject<current_punch_cls[]>(content);
-                            foreach (var x in current_punch_cls)
+                            current_punch_cls[] visits = JsonConvert.DeserializeObject<current_punch_cls[]>(content);
+                            foreach (var x in visits)
                             {
                                 var t = new current_punch_cls();
                                 t.created_date_d = "Date  :  " + x.created_date;

@@ -75,10 +75,10 @@ namespace location
                         }
                         else
                         {
-                            var posts = JsonConvert.DeserializeObject<job_detail_cls[]>(response);
+                            var jobs = JsonConvert.DeserializeObject<job_detail_cls[]>(response);
 
                             job_detail_cls job_detail = null;
-                            foreach (var item in posts)
+                            foreach (var item in jobs)
                             {
                                 job_detail = new job_detail_cls();
                                 job_detail.created_date = item.created_date;

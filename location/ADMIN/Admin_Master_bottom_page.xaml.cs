@@ -33,7 +33,7 @@ namespace location.ADMIN
         /// Asks for location permission when it isn't granted and warns if it is refused; Unknown
         /// gets no alert, and any exception is swallowed so the page still loads.
         /// </summary>
-        public async Task LocAsync1()
+        public async Task per_location_Async()
         {
             try
             {
@@ -68,14 +68,14 @@ namespace location.ADMIN
            
              // The permission check finishes before the loading popup is pushed, so permission
              // dialogs don't appear behind the popup.
-             await LocAsync1();
+             await per_location_Async();
              LoadingPopupPage loadingPage = new LoadingPopupPage();
              await Navigation.PushPopupAsync(loadingPage);
 
              int others_error = 0;
            try
             {
-                if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
+                if (CrossConnectivity.Current.IsConnected)
                 { 
                     Uri url = new Uri(App.BaseApi + "login");
                     using (var client = new HttpClient()) //Instantitate a new client for our Web API function call
@@ -165,7 +165,7 @@ namespace location.ADMIN
                 // dt_list[n - 1]; e.g. index 3 is the third employee at dt_list[2].
                 string phone_no = dt_list.ElementAt(selected_index - 1).phone_no;
                 string user_name = dt_list.ElementAt(selected_index - 1).user_name;
-                if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
+                if (CrossConnectivity.Current.IsConnected)
                 {
                    
                     // Reads the row with primary key 1 from Login_sql, the stored session of the

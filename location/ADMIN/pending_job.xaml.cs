@@ -39,7 +39,7 @@ namespace location.ADMIN
             int others_error = 0;
             try
             {
-                if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
+                if (CrossConnectivity.Current.IsConnected)
                 {
                     var rest_url = new Uri(App.BaseApi + "login");
                     using (var client = new HttpClient())
@@ -120,7 +120,7 @@ namespace location.ADMIN
                     // 2. This holds only while dt_list and the picker items are filled together in
                     // the same order.
                     string uid_value = dt_list.ElementAt(selected_index - 1).phone_no;
-                    if ((CrossConnectivity.Current.IsConnected ? "Connected" : "No Connection") == "Connected")
+                    if (CrossConnectivity.Current.IsConnected)
                     {
                         // Cleared before the request, so a failed or empty load leaves no jobs
                         // from an earlier staff member in the list.
