@@ -31,7 +31,7 @@ namespace location.ADMIN
         {
             LoadingPopupPage loadingPage = new LoadingPopupPage( );
             await Navigation.PushPopupAsync( loadingPage );
-            int validatornew = 0;
+            int others_error = 0;
             try
             {
                 //checking internet connection
@@ -84,9 +84,9 @@ namespace location.ADMIN
             {
                 // Any exception, including a failed request or bad JSON, ends here; the loading
                 // popup is removed below rather than in the try block.
-                validatornew = 1;
+                others_error = 1;
             }
-            if ( validatornew == 1 )
+            if ( others_error == 1 )
             {
                 await Navigation.RemovePopupPageAsync( loadingPage );
                 await DisplayAlert( "Notification", "something went wrong", "OK" );
@@ -97,7 +97,7 @@ namespace location.ADMIN
            
             LoadingPopupPage loadingPage = new LoadingPopupPage( );
             await Navigation.PushPopupAsync( loadingPage );
-            int validatornew = 0;
+            int others_error = 0;
             try
             {
                 int index = user_picker.SelectedIndex;
@@ -166,9 +166,9 @@ namespace location.ADMIN
             }
             catch ( Exception )
             {
-                validatornew = 1;
+                others_error = 1;
             }
-            if ( validatornew == 1 )
+            if ( others_error == 1 )
             {
                 await Navigation.RemovePopupPageAsync( loadingPage );
                 await DisplayAlert( "Notification", "something went wrong", "OK" );
